@@ -148,9 +148,9 @@ namespace Sage.Desktop.Tests
                 </Tasks>
                 """);
 
-            XmlNode policy = doc.SelectSingleNode("//TaskInfo[@ID='a']/TaskPolicies/TaskPolicy");
-            Assert.Equal(FileExistsPolicy, policy.Attributes["Type"].Value);
-            Assert.Equal("C:\\TS\\app.exe", policy.SelectSingleNode("PolicyInfo/FileExistsInfo").Attributes["FileSpec"].Value);
+            const string policy = "//TaskInfo[@ID='a']/TaskPolicies/TaskPolicy";
+            Assert.Equal(FileExistsPolicy, Attribute(doc, policy, "Type"));
+            Assert.Equal("C:\\TS\\app.exe", Attribute(doc, policy + "/PolicyInfo/FileExistsInfo", "FileSpec"));
         }
 
         [Fact]

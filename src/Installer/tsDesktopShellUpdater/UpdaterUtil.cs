@@ -155,9 +155,9 @@ namespace Sage.Desktop
                 }
                 else
                 {
-                    XmlAttribute deploy = doc.CreateAttribute("Reinitialize");
-                    deploy.Value = task.Reinitialize.ToString();
-                    taskinfo.Attributes.Append(deploy);
+                    XmlAttribute reinitialize = doc.CreateAttribute("Reinitialize");
+                    reinitialize.Value = task.Reinitialize.ToString();
+                    taskinfo.Attributes.Append(reinitialize);
                 }
 
                 if (taskinfo.Attributes["CacheProcess"] != null)
@@ -166,9 +166,9 @@ namespace Sage.Desktop
                 }
                 else
                 {
-                    XmlAttribute winName = doc.CreateAttribute("CacheProcess");
-                    winName.Value = task.CacheProcess.ToString();
-                    taskinfo.Attributes.Append(winName);
+                    XmlAttribute cacheProcess = doc.CreateAttribute("CacheProcess");
+                    cacheProcess.Value = task.CacheProcess.ToString();
+                    taskinfo.Attributes.Append(cacheProcess);
                 }
                 result = true;
             }

@@ -36,7 +36,7 @@ namespace Sage.Desktop
 
                 item.Attributes.GetNamedItem("ShortName").Value = task.ShortName;
                 item.Attributes.GetNamedItem("LongName").Value = task.LongName;
-                XmlNode securityInfo = item.SelectSingleNode(string.Format(".//SecurityInfo"));
+                XmlNode securityInfo = item.SelectSingleNode(".//SecurityInfo");
                 if (securityInfo != null
                     && task.TimberlineTaskID != null
                     && securityInfo.Attributes.GetNamedItem("FeatureID") != null)

@@ -82,11 +82,11 @@ namespace Sage.Desktop
             XmlNode policyInfo = doc.CreateElement("PolicyInfo");
             fileExistsNode.AppendChild(policyInfo);
 
-            XmlNode filExistsInfo = doc.CreateElement("FileExistsInfo");
-            XmlAttribute filExistsSpec = doc.CreateAttribute("FileSpec");
-            filExistsSpec.Value = appPath;
-            filExistsInfo.Attributes.Append(filExistsSpec);
-            policyInfo.AppendChild(filExistsInfo);
+            XmlNode fileExistsInfo = doc.CreateElement("FileExistsInfo");
+            XmlAttribute fileSpec = doc.CreateAttribute("FileSpec");
+            fileSpec.Value = appPath;
+            fileExistsInfo.Attributes.Append(fileSpec);
+            policyInfo.AppendChild(fileExistsInfo);
 
             return fileExistsNode;
         }

@@ -58,12 +58,12 @@ namespace Sage.Desktop
         /// Removes tasks from  config list
         /// </summary>
         /// <returns>True if changes</returns>
-        private bool RemoveAPTasks()
+        private bool RemoveObsoleteTasks()
         {
             bool result = false;
-            foreach (string CQID in ListOfTasksToRemove)
+            foreach (string taskID in ListOfTasksToRemove)
             {
-                result |= UpdaterUtil.DeleteTask(ConfigDocument, CQID);
+                result |= UpdaterUtil.DeleteTask(ConfigDocument, taskID);
             }
             return result;
         }
@@ -75,7 +75,7 @@ namespace Sage.Desktop
             Boolean result = false;
 
             ConfigXml = configXml;
-            result |= RemoveAPTasks();
+            result |= RemoveObsoleteTasks();
 
             return result;
         }

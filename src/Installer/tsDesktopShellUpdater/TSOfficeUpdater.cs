@@ -49,7 +49,7 @@ namespace Sage.Desktop
         }
         #endregion Helpers
 
-        #region IConfigProvider Members
+        #region IConfigUpdateProvider Members
 
         public string UpdatedConfig
         {
@@ -134,6 +134,6 @@ namespace Sage.Desktop
             return UpdaterUtil.UpdateAssembly(ConfigDocument, "tsShellTasks", 
                 "Sage.UI.AppShell.CrystalReportTask", "tsShellReportWindow");
         }
-        #endregion IConfigProvider Members
+        #endregion IConfigUpdateProvider Members
     }
 }
